@@ -29,7 +29,7 @@ public interface IMainWindow
     StackPanel CreateModule(CugViewModel datacontext);
     UserControl CreateStructureGroup(CugViewModel datacontext);
     UserControl CreateJunction(CugViewModel datacontext);
-    FrameworkElement CreatePlug(ZenraVoCli.PlugViewModel pvm, int docObHandle, int plugIdx);
+    FrameworkElement CreatePlug(SynthEditCli.PlugViewModel pvm, int docObHandle, int plugIdx);
 
     /// <summary>
     /// Both flags marshal as one byte each; descriptions go with each flag.

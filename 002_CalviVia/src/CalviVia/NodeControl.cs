@@ -168,7 +168,7 @@ namespace CalviVia {
             if (myCanvas == null)
                 return;
 
-            switch (docobEArgs.action_)
+            switch ((DocObViewModel.tag_action)docobEArgs.action_)
             {
                 case DocObViewModel.tag_action.eventSetPlug1:// change in plug1
                     myCanvas.SetLinePlug1(this);

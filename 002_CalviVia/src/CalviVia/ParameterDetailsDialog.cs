@@ -88,7 +88,8 @@ namespace CalviVia {
         /// <summary>
         /// ButtonBase.ClickEvent bubbles here from the ListView handler and the header style
         /// setter. OriginalSource limits this to column headers. The Padding header is the filler
-        /// beyond the last column and has no Column to sort by.
+        /// beyond the last column and has no Column to sort by. A handled click goes no further, so
+        /// one click sorts once.
         /// </summary>
         private void GridViewColumnHeader_Click(object sender, global::System.Windows.RoutedEventArgs e) {
             global::System.Windows.Controls.GridViewColumnHeader headerClicked = e.OriginalSource as global::System.Windows.Controls.GridViewColumnHeader;
@@ -126,6 +127,7 @@ namespace CalviVia {
                 }
                 this._lastHeaderClicked = headerClicked;
                 this._lastDirection = direction;
+                e.Handled = true;
             }
         }
         
