@@ -55,7 +55,10 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
         Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
         {
             if (root != null && views.Count == 0 && fileName == "")
+            {
                 OpenView(root);
+                RaisePresets();
+            }
         }));
     }
 
@@ -630,18 +633,24 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
 
     public int FindNextModule(int handle, string text)
     {
-        var matches = Matches(text);
-        var found = matches.FirstOrDefault(m => m.Handle() > handle) ?? matches.FirstOrDefault();
-        if (found == null)
-            return handle;
-        Reveal(found);
-        return found.Handle();
+        return FindMatch(handle, text, true);
     }
 
     public int FindPrevModule(int handle, string text)
     {
+        return FindMatch(handle, text, false);
+    }
+
+    /// <summary>
+    /// Selects and shows the next (or previous) match after the handle, wrapping round; returns its
+    /// handle, or the given handle when nothing matches.
+    /// </summary>
+    int FindMatch(int handle, string text, bool next)
+    {
         var matches = Matches(text);
-        var found = matches.LastOrDefault(m => m.Handle() < handle) ?? matches.LastOrDefault();
+        if (!next)
+            matches.Reverse();
+        var found = matches.FirstOrDefault(m => next ? m.Handle() > handle : m.Handle() < handle) ?? matches.FirstOrDefault();
         if (found == null)
             return handle;
         Reveal(found);
@@ -663,9 +672,12 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
         m.Left = old.Left;
         m.Top = old.Top;
         var kept = new List<LineViewModel>();
-        foreach (var l in lines.Where(l => l.from == old || l.to == old).ToList())
+        var replaced = new List<CugViewModel> { old };
+        foreach (var l in lines.Where(l => Within(replaced, l.from) || Within(replaced, l.to)).ToList())
         {
             RemoveLine(l);
+            if (l.from != old && l.to != old)
+                continue; // inside a replaced container
             bool atStart = l.from == old;
             int plug = atStart ? l.fromPlug : l.toPlug;
             if (plug < m.Plugs_.Count && m.Plugs_[plug].isInput() == old.Plugs_[plug].isInput())
