@@ -158,11 +158,12 @@ public class CugViewModel : DocObViewModel
     }
 
     /// <summary>
-    /// Numbers this module's parameters from first, in their order on the module.
+    /// Numbers this module's parameters from first, in the order the details dialog shows them
+    /// (by index, then name).
     /// </summary>
     public void IndexParameters(int first)
     {
-        foreach (var p in Parameters)
+        foreach (var p in Parameters.OrderBy(p => p.VstParameterIndex).ThenBy(p => p.Name).ToList())
             p.SetIndex(first++);
         app.Changed("Assign Parameter Indexes");
     }

@@ -205,21 +205,31 @@ namespace Elsavex.Controls
             base.OnMouseLeftButtonUp(e);
             if (rubberLine != null)
             {
-                Children.Remove(rubberLine);
-                rubberLine = null;
-                ReleaseMouseCapture();
                 var from = Plug.DraggingLineFromPlug_;
-                Plug.DraggingLineFromPlug_ = null;
                 var target = PlugOf(InputHitTest(e.GetPosition(this)));
+                ReleaseMouseCapture();
                 if (target != null && target != from && target.canAcceptConnection())
                     container.Connect(from.ModuleId, PlugIndex(from), target.ModuleId, PlugIndex(target));
                 return;
             }
+            ReleaseMouseCapture();
+        }
 
+        /// <summary>
+        /// Ends a line drag or a move, also when the capture is lost before the button comes up.
+        /// </summary>
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+            if (rubberLine != null)
+            {
+                Children.Remove(rubberLine);
+                rubberLine = null;
+                Plug.DraggingLineFromPlug_ = null;
+            }
             if (ElementBeingDragged != null)
             {
                 ElementBeingDragged = null;
-                ReleaseMouseCapture();
                 if (dragMoved)
                     container.MoveEnded();
             }
