@@ -168,12 +168,20 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
 
     CugViewModel NewModule(ModuleType type, ContainerViewModel parent)
     {
-        int handle = nextHandle++;
-        var m = type.Kind == ModuleKind.Container ? new ContainerViewModel(this, type, handle) : new CugViewModel(this, type, handle);
-        m.parent = parent;
+        var m = MakeModule(type, nextHandle++, parent);
         int index = AllModules().SelectMany(x => x.Parameters).Select(p => p.VstParameterIndex).DefaultIfEmpty(-1).Max();
         foreach (var p in m.Parameters)
             p.SetIndex(++index);
+        return m;
+    }
+
+    /// <summary>
+    /// A module of the type, a container where the type is one.
+    /// </summary>
+    CugViewModel MakeModule(ModuleType type, int handle, ContainerViewModel parent)
+    {
+        var m = type.Kind == ModuleKind.Container ? new ContainerViewModel(this, type, handle) : new CugViewModel(this, type, handle);
+        m.parent = parent;
         return m;
     }
 
@@ -455,19 +463,23 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
 
     public void EditUndo(IntPtr frame)
     {
-        if (undo.Count == 0)
-            return;
-        var step = undo.Pop();
-        redo.Push(Tuple.Create(snapshot, step.Item2));
-        Restore(step.Item1);
+        Step(undo, redo);
     }
 
     public void EditRedo(IntPtr frame)
     {
-        if (redo.Count == 0)
+        Step(redo, undo);
+    }
+
+    /// <summary>
+    /// Goes back to the state on top of one stack, keeping the present one on the other.
+    /// </summary>
+    void Step(Stack<Tuple<string, string>> from, Stack<Tuple<string, string>> to)
+    {
+        if (from.Count == 0)
             return;
-        var step = redo.Pop();
-        undo.Push(Tuple.Create(snapshot, step.Item2));
+        var step = from.Pop();
+        to.Push(Tuple.Create(snapshot, step.Item2));
         Restore(step.Item1);
     }
 

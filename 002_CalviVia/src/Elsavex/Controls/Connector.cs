@@ -48,7 +48,10 @@ namespace Elsavex.Controls
             Redraw();
         }
 
-        static Point EndPoint(Plug_base p)
+        /// <summary>
+        /// Where a line meets the plug or junction, in canvas coordinates.
+        /// </summary>
+        internal static Point EndPoint(Plug_base p)
         {
             var node = p as NodeControl;
             return node != null ? node.ConectionPoint() : p.ConnectionPoint;
@@ -77,10 +80,18 @@ namespace Elsavex.Controls
                 }
                 (p as NodeControl)?.connections.Remove(this);
             }
+            RemoveAdorners();
+            (Parent as Canvas)?.Children.Remove(this);
+        }
+
+        /// <summary>
+        /// Takes the line-editing adorner off, if it is shown.
+        /// </summary>
+        internal void RemoveAdorners()
+        {
             var layer = AdornerLayer.GetAdornerLayer(this);
             foreach (var adorner in layer?.GetAdorners(this) ?? new Adorner[0])
                 layer.Remove(adorner);
-            (Parent as Canvas)?.Children.Remove(this);
         }
 
         public bool isCurvey

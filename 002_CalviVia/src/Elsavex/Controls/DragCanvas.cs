@@ -122,7 +122,7 @@ namespace Elsavex.Controls
             {
                 // Drag a line from the plug's hole.
                 Plug.DraggingLineFromPlug_ = plug;
-                Point start = plug is NodeControl node ? node.ConectionPoint() : plug.ConnectionPoint;
+                Point start = Connector.EndPoint(plug);
                 rubberLine = new Line { X1 = start.X, Y1 = start.Y, X2 = start.X, Y2 = start.Y, Stroke = Brushes.Gray, StrokeDashArray = { 2, 2 }, IsHitTestVisible = false };
                 Children.Add(rubberLine);
                 CaptureMouse();
@@ -298,11 +298,7 @@ namespace Elsavex.Controls
 
         void RemoveConnectorAdorner()
         {
-            if (selectedConnector == null)
-                return;
-            var layer = AdornerLayer.GetAdornerLayer(selectedConnector);
-            foreach (var adorner in layer?.GetAdorners(selectedConnector) ?? new Adorner[0])
-                layer.Remove(adorner);
+            selectedConnector?.RemoveAdorners();
             selectedConnector = null;
         }
 
