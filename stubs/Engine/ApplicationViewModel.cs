@@ -270,6 +270,7 @@ public partial class ApplicationViewModel : INotifyPropertyChanged
         {
             case ModuleKind.Group:
                 element = mainWindow.CreateStructureGroup(m);
+                Canvas.SetZIndex(element, -1); // behind modules, lines and junctions
                 break;
             case ModuleKind.Junction:
                 element = mainWindow.CreateJunction(m);

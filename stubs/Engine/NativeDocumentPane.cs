@@ -62,19 +62,24 @@ namespace SynthEditCli
         }
 
         /// <summary>
-        /// The view under the cursor, front frame first, with pt set to the cursor in its coordinates.
+        /// The view under the cursor, with pt set to the cursor in its coordinates: only inside the
+        /// pane's visible area, in the front-most frame there, and inside that frame's view.
         /// </summary>
         public IntPtr GetViewUnderMouse(ref System.Windows.Point pt)
         {
-            foreach (Control frame in host.Controls)
+            var mouse = Control.MousePosition;
+            if (!host.RectangleToScreen(host.ClientRectangle).Contains(mouse))
+                return IntPtr.Zero;
+            foreach (Control frame in host.Controls) // front first
             {
+                if (!frame.Bounds.Contains(host.PointToClient(mouse)))
+                    continue;
                 var view = frame.Controls[0];
-                var p = view.PointToClient(Control.MousePosition);
-                if (frame.RectangleToScreen(frame.ClientRectangle).Contains(Control.MousePosition) && view.ClientRectangle.Contains(p))
-                {
-                    pt = new System.Windows.Point(p.X, p.Y);
-                    return view.Handle;
-                }
+                var p = view.PointToClient(mouse);
+                if (!frame.RectangleToScreen(frame.ClientRectangle).Contains(mouse) || !view.ClientRectangle.Contains(p))
+                    return IntPtr.Zero;
+                pt = new System.Windows.Point(p.X, p.Y);
+                return view.Handle;
             }
             return IntPtr.Zero;
         }

@@ -168,6 +168,14 @@ public class CugViewModel : DocObViewModel
         app.Changed("Assign Parameter Indexes");
     }
 
+    /// <summary>
+    /// Called by the resizing adorner when a resize has ended: one undo step.
+    /// </summary>
+    public void ResizeEnded()
+    {
+        app.Changed("Resize");
+    }
+
     public void ShuffleParametersDown(int from)
     {
         app.ShuffleParameters(from, 1);

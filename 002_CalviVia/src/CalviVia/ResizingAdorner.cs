@@ -19,6 +19,7 @@ namespace CalviVia {
         private Ellipse centerRight;
         private Ellipse DragHandle;
         private Point origCursorLocation;
+        private Size sizeAtPress;
 
         private const double CornerRadius = 6;
         private const double StrokeThickness = 3;
@@ -116,6 +117,7 @@ namespace CalviVia {
             DragHandle = (e.Source as Ellipse);
             DragHandle.CaptureMouse();
             origCursorLocation = e.GetPosition(this);
+            sizeAtPress = new Size(clientWidth, clientHeight);
             e.Handled = true;
         }
 
@@ -149,8 +151,8 @@ namespace CalviVia {
         }
 
         /// <summary>
-        /// Any button-up ends an active drag. The event is marked handled only when a drag was in
-        /// progress.
+        /// Any button-up ends an active drag, which the model records as one resize when the size
+        /// changed. The event is marked handled only when a drag was in progress.
         /// </summary>
         protected override void OnPreviewMouseUp(MouseButtonEventArgs e) {
             base.OnPreviewMouseUp(e);
@@ -159,6 +161,8 @@ namespace CalviVia {
                 return;
             DragHandle.ReleaseMouseCapture();
             DragHandle = null;
+            if (!sizeAtPress.Equals(new Size(clientWidth, clientHeight)))
+                ((AdornedElement as FrameworkElement).DataContext as CugViewModel).ResizeEnded();
             e.Handled = true;
         }
 

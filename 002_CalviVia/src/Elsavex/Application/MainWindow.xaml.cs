@@ -1082,7 +1082,8 @@ namespace Elsavex.Application
 
 		private void PresetList_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-            // A typed name that matches no item gives -1, which is passed on as it is.
+            // Typing a name keeps the selection (no text search); -1 comes only while the list
+            // is refilled or an entry is replaced, and is passed on as it is.
             applicationViewModel.setPreset(PresetList.SelectedIndex);
         }
 

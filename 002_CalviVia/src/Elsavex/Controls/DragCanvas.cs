@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,7 +25,7 @@ namespace Elsavex.Controls
         readonly IntPtr frameHandle;
         readonly ApplicationViewModel app;
         Plug_base linePlug1, linePlug2, emphasizedPlug;
-        Point dragStart, dragOrigin;
+        Point dragStart, dragOrigin, dragAt;
         bool dragMoved;
         Line rubberLine;
         Connector selectedConnector;
@@ -155,11 +156,11 @@ namespace Elsavex.Controls
             bool extend = (Keyboard.Modifiers & (ModifierKeys.Shift | ModifierKeys.Control)) != 0;
             if (extend || !model.Selected)
                 model.Select(extend);
-            if (model.Selected)
+            if (model.Selected && Movable().Any())
             {
                 ElementBeingDragged = child;
                 dragStart = e.GetPosition(this);
-                dragOrigin = new Point(model.Left, model.Top);
+                dragAt = dragOrigin = new Point(model.Left, model.Top);
                 dragMoved = false;
                 CaptureMouse();
             }
@@ -189,15 +190,15 @@ namespace Elsavex.Controls
             dragMoved = true;
 
             // The grabbed element follows the mouse (on the grid when snapping); the rest of the
-            // selection moves with it.
-            var model = (CugViewModel)dragged.DataContext;
+            // selection moves with it. dragAt is where the grabbed one would be, also when it is locked.
             double x = dragOrigin.X + moved.X, y = dragOrigin.Y + moved.Y;
             if (SnapEnabled)
             {
                 x = Snap(x);
                 y = Snap(y);
             }
-            MoveSelection(x - model.Left, y - model.Top);
+            MoveSelection(x - dragAt.X, y - dragAt.Y);
+            dragAt = new Point(x, y);
         }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
@@ -263,11 +264,19 @@ namespace Elsavex.Controls
         }
         #endregion
 
+        /// <summary>
+        /// The selected modules that are not locked: the ones a drag or nudge moves.
+        /// </summary>
+        List<CugViewModel> Movable()
+        {
+            return container.Children.Where(m => m.Selected && !m.Locked).ToList();
+        }
+
         void MoveSelection(double dx, double dy)
         {
             if (dx == 0 && dy == 0)
                 return;
-            foreach (var m in container.Children.Where(m => m.Selected))
+            foreach (var m in Movable())
             {
                 m.Left += dx;
                 m.Top += dy;
@@ -279,7 +288,7 @@ namespace Elsavex.Controls
         /// </summary>
         public void DoDragging(double dx, double dy)
         {
-            if (!container.Children.Any(m => m.Selected))
+            if (!Movable().Any())
                 return;
             double step = SnapEnabled ? gridSize : 1;
             MoveSelection(dx * step, dy * step);
