@@ -55,6 +55,12 @@ namespace Tests
             Assert.Equal("My Synth", helper.AlgName);
             Assert.Equal(@"Resources\MySynthParam.xml", helper.ParameterFile);
             Assert.Equal(@"Resources\MySynthGui.xml", helper.GuiFile);
+
+            // Without quotes, as in the example the helper's comment gives, AlgType lies between the tags.
+            string unquoted = Path.Combine(dir, "Unquoted");
+            Directory.CreateDirectory(Path.Combine(unquoted, "Resources"));
+            File.WriteAllLines(Path.Combine(unquoted, "Resources", "ClipAlg.xml"), new[] { "<AlgType>plugin:distortion_simple_clip</AlgType>" });
+            Assert.Equal("plugin:distortion_simple_clip", new WavesFileHelper(unquoted + "\\SeProject").AlgType);
         }
 
         [Fact]

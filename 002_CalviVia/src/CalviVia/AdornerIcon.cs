@@ -73,7 +73,7 @@ public class AdornerIcon : FrameworkElement
     protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
     {
         // Capture makes the button-up come back here even if the pointer has left the icon. The up
-        // handler treats held capture as proof of a click.
+        // handler takes held capture and a release on the icon as a click.
         CaptureMouse();
         base.OnMouseLeftButtonDown(e);
     }
@@ -81,13 +81,13 @@ public class AdornerIcon : FrameworkElement
     protected override void OnMouseLeftButtonUp(System.Windows.Input.MouseButtonEventArgs e)
     {
         base.OnMouseLeftButtonUp(e);
-        // Click is raised only while capture is still held, so a press whose capture was lost
-        // gives no click.
+        // Click is raised only while capture is still held and the pointer is back on the icon,
+        // so a press whose capture was lost, or a release elsewhere, gives no click.
         if (IsMouseCaptured)
         {
             ReleaseMouseCapture();
-            RoutedEventArgs args = new RoutedEventArgs(ClickEvent); ;
-            RaiseEvent(args);
+            if (new Rect(RenderSize).Contains(e.GetPosition(this)))
+                RaiseEvent(new RoutedEventArgs(ClickEvent));
         }
     }
 }

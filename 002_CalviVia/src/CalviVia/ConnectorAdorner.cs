@@ -50,6 +50,8 @@ namespace CalviVia
         /// <param name="args">Event's arguments.</param>
         void WindowOnLoaded(object sender, RoutedEventArgs args)
         {
+            // Handles are built once; a connector loaded again keeps the ones it has.
+            (sender as FrameworkElement).Loaded -= WindowOnLoaded;
             BuildHandles();
         }
 

@@ -161,7 +161,7 @@ namespace CalviVia
 
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnMouseLeftButtonDown(e);
+            base.OnPreviewMouseLeftButtonDown(e);
 
             if (e.OriginalSource is TextBlock)
             {

@@ -149,9 +149,11 @@ namespace CalviVia {
         
         public void Close()
         {
-            // Bindings are cleared before the node leaves the canvas. Parent must be a Canvas or
-            // null.
+            // Bindings and model events are dropped before the node leaves the canvas. Parent must
+            // be a Canvas or null.
             BindingOperations.ClearAllBindings(this);
+            (DataContext as CugViewModel).DoCloseEvent -= model_DoCloseEvent;
+            (DataContext as CugViewModel).DoDocObEvent -= model_DoModelEvent;
 
             if (Parent != null)
                 (Parent as System.Windows.Controls.Canvas).Children.Remove(this);

@@ -32,10 +32,10 @@ namespace CalviVia {
         
         private void DoFileBrowse(object sender, global::System.Windows.RoutedEventArgs e) {
             global::SynthEditCli.PlugViewModel cvm = (sender as global::System.Windows.FrameworkElement).DataContext as SynthEditCli.PlugViewModel;
-            // Walk up the visual tree looking for a MainWindow, which supplies FileDialog. The
-            // loop ends at the first MainWindow or when GetParent returns null at the top.
+            // The owner is the MainWindow, which supplies FileDialog; a window has no visual
+            // parent, so the walk up the visual tree only runs when there is no such owner.
             global::System.Windows.DependencyObject mypar = this;
-            global::Elsavex.Application.MainWindow superparent = null;
+            global::Elsavex.Application.MainWindow superparent = this.Owner as global::Elsavex.Application.MainWindow;
             while (superparent == null && mypar != null) {
                 mypar = global::System.Windows.Media.VisualTreeHelper.GetParent(mypar);
                 superparent = mypar as global::Elsavex.Application.MainWindow;

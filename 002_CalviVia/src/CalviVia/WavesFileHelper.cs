@@ -91,13 +91,17 @@ namespace CalviVia {
 		        var inStream = new StreamReader(new FileStream(xmlFile, FileMode.Open, FileAccess.Read));
 		        string input;
 		        while ((input = inStream.ReadLine()) != null) {
-			        // AlgType is taken between the line's first and last single quotes. AlgName is
-			        // taken between its first '>' and last '<'. In both cases the last matching
-			        // line in the file wins.
+			        // AlgType is taken between the line's first and last single quotes, or, without
+			        // a pair of them, between its first '>' and last '<' as AlgName is. In both
+			        // cases the last matching line in the file wins.
 			        if (input.Contains("<AlgType>")) {
 				        //<AlgType>plugin:distortion_simple_clip</AlgType>
 				        var istart = input.IndexOf("'") + 1;
 				        var len = input.LastIndexOf("'") - istart;
+				        if (len < 0) {
+					        istart = input.IndexOf(">") + 1;
+					        len = input.LastIndexOf("<") - istart;
+				        }
 				        AlgType = input.Substring(istart, len);
 			        }
 			        if (input.Contains("<AlgName>")) {
@@ -106,6 +110,7 @@ namespace CalviVia {
 				        AlgName = input.Substring(istart, len);
 			        }
 		        }
+		        inStream.Close();
 	        }
         }
 

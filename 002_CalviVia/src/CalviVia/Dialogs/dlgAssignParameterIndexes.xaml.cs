@@ -7,8 +7,7 @@ namespace CalviVia.Dialogs
     public partial class dlgAssignParameterIndexes : Window
     {
         /// <summary>
-        /// Convert.ToInt32 throws on non-numeric text, so IndexParameters and Close are then
-        /// skipped.
+        /// Text that is not a number assigns nothing and leaves the dialog open.
         /// </summary>
         public dlgAssignParameterIndexes()
         {
@@ -18,7 +17,8 @@ namespace CalviVia.Dialogs
 
         void DoAssignIndexes(object sender, RoutedEventArgs e)
         {
-            int startIndex = Convert.ToInt32(ParameterNumber.Text);
+            if (!int.TryParse(ParameterNumber.Text, out int startIndex))
+                return;
             (this.DataContext as CugViewModel).IndexParameters(startIndex);
             Close();
         }

@@ -25,8 +25,10 @@ namespace CalviVia.Dialogs
         private void DoBrowse(object sender, RoutedEventArgs e)
         {
             var dialog = new FolderBrowserDialog();
-            // Starts browsing at the typed path's parent: C:\Out\Synth opens at C:\Out.
-            dialog.SelectedPath = Path.GetDirectoryName(PluginFolder.Text);
+            // Starts browsing at the typed path's parent: C:\Out\Synth opens at C:\Out. An empty
+            // box starts at the dialog's default.
+            if (PluginFolder.Text != "")
+                dialog.SelectedPath = Path.GetDirectoryName(PluginFolder.Text);
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 PluginFolder.Text = dialog.SelectedPath;

@@ -17,15 +17,17 @@ namespace CalviVia.Dialogs
 
         private void Button_Shuffle_Down(object sender, RoutedEventArgs e)
         {
-            // Convert.ToInt32 throws on non-numeric text, so no shuffle runs and Close is skipped.
-            int startIndex = Convert.ToInt32(ParameterNumber.Text);
+            // Text that is not a number shuffles nothing and leaves the dialog open.
+            if (!int.TryParse(ParameterNumber.Text, out int startIndex))
+                return;
             (this.DataContext as CugViewModel).ShuffleParametersDown(startIndex);
             Close();
         }
 
         private void Button_Shuffle_Up(object sender, RoutedEventArgs e)
         {
-            int startIndex = Convert.ToInt32(ParameterNumber.Text);
+            if (!int.TryParse(ParameterNumber.Text, out int startIndex))
+                return;
             (this.DataContext as CugViewModel).ShuffleParametersUp(startIndex);
             Close();
         }

@@ -403,11 +403,11 @@ namespace Elsavex.Application
 
 			System.Windows.Size section = svm.GetBounds();
 
-			// Adds a 1000-unit margin to the content bounds, then clamps the result to 1000..7000.
-			// For example, a width of 500 gives 1500, a width of 6500 gives 7000, and an empty
-			// bounds of 0 gives 1000.
-			section.Width = Math.Max(minSize, Math.Min(maxSize, (section.Width+1000) / gridW * gridW));
-			section.Height = Math.Max(minSize, Math.Min(maxSize, (section.Height + 1000) / gridW * gridW));
+			// Adds a 1000-unit margin to the content bounds, rounds down to the grid, then clamps the
+			// result to 1000..7000. For example, a width of 500 gives 1500, a width of 505 gives
+			// 1500 too, a width of 6500 gives 7000, and an empty bounds of 0 gives 1000.
+			section.Width = Math.Max(minSize, Math.Min(maxSize, Math.Floor((section.Width+1000) / gridW) * gridW));
+			section.Height = Math.Max(minSize, Math.Min(maxSize, Math.Floor((section.Height + 1000) / gridW) * gridW));
 
 			dragCanvas.Height = section.Height;
 			dragCanvas.Width = section.Width;

@@ -254,6 +254,25 @@ namespace Elsavex.Controls
             binding.Source = DataContext;
             binding.Mode = BindingMode.OneWay;
             floatingHeader_.SetBinding(TextBlock.TextProperty, binding);
+
+            // Unloaded lets go of the model; a module loaded again (its view shown again) takes
+            // back the events and bindings that the constructor and OnVisualParentChanged gave it.
+            var model = DataContext as CugViewModel;
+            if (!BindingOperations.IsDataBound(this, Canvas.LeftProperty))
+            {
+                model.DoCloseEvent += new EventHandler(model_DoCloseEvent);
+                model.DoDocObEvent += new EventHandler(model_DoModelEvent);
+                SetBinding(Canvas.LeftProperty, new Binding("Left") { Source = model, Mode = BindingMode.TwoWay });
+                SetBinding(Canvas.TopProperty, new Binding("Top") { Source = model, Mode = BindingMode.TwoWay });
+                SetBinding(SelectedProperty, new Binding("Selected") { Source = model, Mode = BindingMode.OneWay });
+                SetBinding(MutedProperty, new Binding("Muted") { Source = model, Mode = BindingMode.OneWay });
+                bool canResizeH = false, canResizeV = false;
+                (Children.Count > 0 ? Children[Children.Count - 1] as ILegacyGuiModule : null)?.CalcResizeability(ref canResizeH, ref canResizeV);
+                if (canResizeH)
+                    SetBinding(WidthProperty, new Binding("Width") { Source = model, Mode = BindingMode.TwoWay });
+                if (canResizeV)
+                    SetBinding(HeightProperty, new Binding("Height") { Source = model, Mode = BindingMode.TwoWay });
+            }
         }
 
         private void Module_Unloaded(object sender, RoutedEventArgs e)
