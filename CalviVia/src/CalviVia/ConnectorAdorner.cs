@@ -37,21 +37,21 @@ namespace CalviVia
             }
             else
             {
-                adornedElement.Loaded += WindowOnLoaded;
+                adornedElement.Loaded += AdornedElementOnLoaded;
             }
         }
         #endregion //Constructor
 
         #region Private Methods
         /// <summary>
-        /// Event-handler for the Window's Loaded event.
+        /// Event-handler for the adorned connector's Loaded event.
         /// </summary>
         /// <param name="sender">Event's source.</param>
         /// <param name="args">Event's arguments.</param>
-        void WindowOnLoaded(object sender, RoutedEventArgs args)
+        void AdornedElementOnLoaded(object sender, RoutedEventArgs args)
         {
             // Handles are built once; a connector loaded again keeps the ones it has.
-            (sender as FrameworkElement).Loaded -= WindowOnLoaded;
+            (sender as FrameworkElement).Loaded -= AdornedElementOnLoaded;
             BuildHandles();
         }
 
@@ -83,11 +83,11 @@ namespace CalviVia
             if (!c.isCurvey)
             {
                 int i = 0;
-                foreach (FrameworkElement ths in visualChildren)
+                foreach (FrameworkElement child in visualChildren)
                 {
-                    if (ths is Path)
+                    if (child is Path)
                     {
-                        Path path = ths as Path;
+                        Path path = child as Path;
                         PathFigure figure = new PathFigure();
                         figure.StartPoint = c.nodePoints[i];
 
@@ -124,11 +124,11 @@ namespace CalviVia
                 c.ShortenSpline(spline, dist, true);
 
                 int i = 0;
-                foreach (FrameworkElement ths in visualChildren)
+                foreach (FrameworkElement child in visualChildren)
                 {
-                    if (ths is Path)
+                    if (child is Path)
                     {
-                        Path path = ths as Path;
+                        Path path = child as Path;
                         PathFigure figure = new PathFigure();
                         figure.StartPoint = spline[i];
 
@@ -149,10 +149,10 @@ namespace CalviVia
             // Geometry is in canvas coordinates, so it is shifted back by the connector's own
             // offset to line up with the adorned element.
             Point tlOffset = c.TranslatePoint(new Point(0, 0), c.Parent as UIElement);
-            foreach (FrameworkElement ths in visualChildren)
+            foreach (FrameworkElement child in visualChildren)
             {
-                if (ths is Path)
-                    (ths as Path).Data.Transform = new TranslateTransform(-tlOffset.X, -tlOffset.Y);
+                if (child is Path)
+                    (child as Path).Data.Transform = new TranslateTransform(-tlOffset.X, -tlOffset.Y);
             }
         }
 
@@ -187,23 +187,23 @@ namespace CalviVia
             shape.Width = shape.Height = r;
             shape.Cursor = Cursors.Hand;
             visualChildren.Add(shape);
-            shape.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(bottomRight_PreviewMouseLeftButtonDown);
+            shape.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(node_PreviewMouseLeftButtonDown);
 
             return shape;
         }
 
         ///<summary>
-        /// Handles the PreviewMouseLeftButtonDown event of the bottomRight Control.        
+        /// Handles the PreviewMouseLeftButtonDown event of a node handle.        
         ///</summary>
-        void bottomRight_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        void node_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Inner node indices start at 1 because nodePoints[0] is an end point with no handle.
             int i = 1;
-            foreach (FrameworkElement ths in visualChildren)
+            foreach (FrameworkElement child in visualChildren)
             {
-                if (ths is Ellipse)
+                if (child is Ellipse)
                 {
-                    if (e.Source == ths)
+                    if (e.Source == child)
                         break;
                     i++;
                 }                

@@ -16,8 +16,8 @@ namespace CalviVia
         /// </summary>
         public object Convert(object[] value, Type typeTarget, object param, System.Globalization.CultureInfo culture)
         {
-            var blah = (double)value[1];
-            if (blah > 0)
+            var emphasis = (double)value[1];
+            if (emphasis > 0)
                 return Brushes.LawnGreen;
 
             if ((bool)value[0])

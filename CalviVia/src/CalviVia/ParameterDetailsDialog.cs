@@ -31,7 +31,7 @@ namespace CalviVia {
         }
         
         private void DoFileBrowse(object sender, global::System.Windows.RoutedEventArgs e) {
-            global::SynthEditCli.PlugViewModel cvm = (sender as global::System.Windows.FrameworkElement).DataContext as SynthEditCli.PlugViewModel;
+            global::SynthEditCli.PlugViewModel pvm = (sender as global::System.Windows.FrameworkElement).DataContext as SynthEditCli.PlugViewModel;
             // The owner is the MainWindow, which supplies FileDialog; a window has no visual
             // parent, so the walk up the visual tree only runs when there is no such owner.
             global::System.Windows.DependencyObject mypar = this;
@@ -42,9 +42,9 @@ namespace CalviVia {
             }
             // The current value seeds the dialog. It is written back only when FileDialog returns
             // true, so cancelling leaves DefaultValue unchanged.
-            string s = cvm.DefaultValue;
-            if (superparent.FileDialog(true, cvm.FileExtension, ref s))
-                cvm.DefaultValue = s;
+            string s = pvm.DefaultValue;
+            if (superparent.FileDialog(true, pvm.FileExtension, ref s))
+                pvm.DefaultValue = s;
         }
         
         private void Button_ShuffleDialog(object sender, global::System.Windows.RoutedEventArgs e) {

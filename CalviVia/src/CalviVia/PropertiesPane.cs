@@ -25,7 +25,7 @@ namespace CalviVia {
         }
 
         private void DoFileBrowse(object sender, global::System.Windows.RoutedEventArgs e) {
-            global::SynthEditCli.PlugViewModel cvm = (sender as global::System.Windows.FrameworkElement).DataContext as SynthEditCli.PlugViewModel;
+            global::SynthEditCli.PlugViewModel pvm = (sender as global::System.Windows.FrameworkElement).DataContext as SynthEditCli.PlugViewModel;
             // Climb the visual tree to the first MainWindow, which supplies FileDialog. The loop
             // stops when GetParent returns null.
             global::System.Windows.DependencyObject mypar = this;
@@ -35,9 +35,9 @@ namespace CalviVia {
                 superparent = mypar as global::Elsavex.Application.MainWindow;
             }
             // DefaultValue changes only if FileDialog returns true.
-            string s = cvm.DefaultValue;
-            if (superparent.FileDialog(true, cvm.FileExtension, ref s))
-                cvm.DefaultValue = s;
+            string s = pvm.DefaultValue;
+            if (superparent.FileDialog(true, pvm.FileExtension, ref s))
+                pvm.DefaultValue = s;
         }
 
         private void DetailsButton_Click(object sender, global::System.Windows.RoutedEventArgs e) {

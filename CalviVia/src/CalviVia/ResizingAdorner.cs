@@ -68,17 +68,17 @@ namespace CalviVia {
 
 
             if (adornedElement.IsLoaded) {
-                // The window has already finished loading, so we're good to go.
+                // The element has already finished loading, so we're good to go.
                 BuildHandles();
             }
             else {
-                // Still need to wait for the window to finish loading.
-                adornedElement.Loaded += WindowOnLoaded;
+                // Still need to wait for the element to finish loading.
+                adornedElement.Loaded += AdornedElementOnLoaded;
             }
         }
 
 
-        private void WindowOnLoaded(object sender, RoutedEventArgs args) {
+        private void AdornedElementOnLoaded(object sender, RoutedEventArgs args) {
             BuildHandles();
         }
 
@@ -113,7 +113,7 @@ namespace CalviVia {
         /// move and up events coming after the pointer leaves the small ellipse. Handled stops the
         /// press from reaching the element underneath.
         /// </summary>
-        private void bottomRight_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+        private void handle_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             DragHandle = (e.Source as Ellipse);
             DragHandle.CaptureMouse();
             origCursorLocation = e.GetPosition(this);
@@ -294,19 +294,19 @@ namespace CalviVia {
             cornerThumb = new System.Windows.Shapes.Ellipse();
             cornerThumb.Stroke = new SolidColorBrush(System.Windows.Media.Colors.Orange);
 
-            var brush1 = new LinearGradientBrush();
+            var stripeBrush = new LinearGradientBrush();
             // Absolute mapping repeating every 1.5 units gives fine diagonal stripes, about half
             // orange and half transparent.
-            brush1.MappingMode = BrushMappingMode.Absolute;
-            brush1.SpreadMethod = GradientSpreadMethod.Repeat;
-            brush1.StartPoint = new Point(0, 0);
-            brush1.EndPoint = new Point(1.5, 1.5);
-            brush1.GradientStops.Add(new GradientStop(Colors.Orange, 0));
-            brush1.GradientStops.Add(new GradientStop(Colors.Orange, 0.526));
-            brush1.GradientStops.Add(new GradientStop(Colors.Transparent, 0.544));
-            brush1.GradientStops.Add(new GradientStop(Colors.Transparent, 1));
+            stripeBrush.MappingMode = BrushMappingMode.Absolute;
+            stripeBrush.SpreadMethod = GradientSpreadMethod.Repeat;
+            stripeBrush.StartPoint = new Point(0, 0);
+            stripeBrush.EndPoint = new Point(1.5, 1.5);
+            stripeBrush.GradientStops.Add(new GradientStop(Colors.Orange, 0));
+            stripeBrush.GradientStops.Add(new GradientStop(Colors.Orange, 0.526));
+            stripeBrush.GradientStops.Add(new GradientStop(Colors.Transparent, 0.544));
+            stripeBrush.GradientStops.Add(new GradientStop(Colors.Transparent, 1));
 
-            cornerThumb.Fill = brush1;
+            cornerThumb.Fill = stripeBrush;
             cornerThumb.StrokeThickness = StrokeThickness;
 
             // Diameter is 3 × 6 = 18.
@@ -316,7 +316,7 @@ namespace CalviVia {
             this.visualChildren.Add(cornerThumb);
 
             // Add handlers for resizing.
-            cornerThumb.PreviewMouseLeftButtonDown += bottomRight_PreviewMouseLeftButtonDown;
+            cornerThumb.PreviewMouseLeftButtonDown += handle_PreviewMouseLeftButtonDown;
         }
 
         /// <summary>

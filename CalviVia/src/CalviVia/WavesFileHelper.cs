@@ -143,16 +143,16 @@ namespace CalviVia {
 
 				MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(content));
 				var inStream = new StreamReader(stream);
-				var inStreamDsp = new StreamReader(new FileStream(tfile, FileMode.Open, FileAccess.Read));
+				var inStreamFile = new StreamReader(new FileStream(tfile, FileMode.Open, FileAccess.Read));
 
-				var outStreamWav = new MemoryStream();
-				var outWavFile = new StreamWriter(outStreamWav);
+				var outStreamMemory = new MemoryStream();
+				var outWriter = new StreamWriter(outStreamMemory);
 
 				string input;
 				bool found = false;
 
-                while ((input = inStreamDsp.ReadLine()) != null) {
-					outWavFile.WriteLine(input);
+                while ((input = inStreamFile.ReadLine()) != null) {
+					outWriter.WriteLine(input);
 					if (input.Contains("</ToolBarControl_List>")) {
 						found = true;
 						break;
@@ -165,36 +165,36 @@ namespace CalviVia {
 				while ((input = inStream.ReadLine()) != null) {
 					if (input.Contains("</Control_List>"))
 						break;
-					outWavFile.WriteLine(input);
+					outWriter.WriteLine(input);
 				}
 
                 found = false;
                 // If no END line is found, the old tail has already been read, so the file ends
                 // with the error line instead.
-                while ((input = inStreamDsp.ReadLine()) != null) { 
+                while ((input = inStreamFile.ReadLine()) != null) { 
 					if (input.Contains("END Generated")) {
-						outWavFile.WriteLine(input);
+						outWriter.WriteLine(input);
 						found = true;
 						break;
 					}
 				}
 				if (!found)
-					outWavFile.WriteLine("ERROR: Expected 'END Generated Parameters' comment somewhere in file."); 
-                while ((input = inStreamDsp.ReadLine()) != null)
-                    outWavFile.WriteLine(input);
+					outWriter.WriteLine("ERROR: Expected 'END Generated Parameters' comment somewhere in file."); 
+                while ((input = inStreamFile.ReadLine()) != null)
+                    outWriter.WriteLine(input);
 
-				outWavFile.Flush();
+				outWriter.Flush();
 
 				// Now make a stream that maybe overrite the file
-				inStreamDsp.Close();
+				inStreamFile.Close();
 				inStream.Close();
 				stream.Close();
 
 				// The result is built in memory and written only after the readers are closed,
 				// because the file being read is the one Create truncates.
 				var outStream = new FileStream(tfile, FileMode.Create);
-				outStreamWav.Position = 0;
-				outStreamWav.CopyTo(outStream);
+				outStreamMemory.Position = 0;
+				outStreamMemory.CopyTo(outStream);
 				outStream.Flush();
 				outStream.Close();
 			} catch (Exception ex) {
@@ -215,18 +215,18 @@ namespace CalviVia {
 
 				MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(content));
 				var inStream = new StreamReader(stream);
-				var inStreamDsp = new StreamReader(new FileStream(tfile, FileMode.Open, FileAccess.Read));
+				var inStreamFile = new StreamReader(new FileStream(tfile, FileMode.Open, FileAccess.Read));
 
-				var outStreamWav = new MemoryStream();
-				var outWavFile = new StreamWriter(outStreamWav);
+				var outStreamMemory = new MemoryStream();
+				var outWriter = new StreamWriter(outStreamMemory);
 
 				string input;
 				bool found = false;
 
 				// The START marker line is kept. Generated content follows it, taken from between
 				// <Parameter_List> and </Parameter_List> in the input.
-				while ((input = inStreamDsp.ReadLine()) != null) {
-					outWavFile.WriteLine(input);
+				while ((input = inStreamFile.ReadLine()) != null) {
+					outWriter.WriteLine(input);
 					if (input.Contains(@"<!-- START Generated Parameters -->"))
 						break;
 				}
@@ -239,34 +239,34 @@ namespace CalviVia {
 				while ((input = inStream.ReadLine()) != null) {
 					if (input.Contains(@"</Parameter_List>"))
 						break;
-					outWavFile.WriteLine(input);
+					outWriter.WriteLine(input);
 				}
 
 				found = false;
 				// Old lines up to the END marker are dropped. If there is no marker, the rest is
 				// consumed and an error line ends the file.
-				while ((input = inStreamDsp.ReadLine()) != null) { 
+				while ((input = inStreamFile.ReadLine()) != null) { 
 					if (input.Contains("END Generated Parameters")) {
-						outWavFile.WriteLine(input);
+						outWriter.WriteLine(input);
 						found = true;
 						break;
 					}
 				}
 				if (!found)
-					outWavFile.WriteLine("ERROR: Expected 'END Generated Parameters' comment somewhere in file."); 
-				while ((input = inStreamDsp.ReadLine()) != null)
-					outWavFile.WriteLine(input);
+					outWriter.WriteLine("ERROR: Expected 'END Generated Parameters' comment somewhere in file."); 
+				while ((input = inStreamFile.ReadLine()) != null)
+					outWriter.WriteLine(input);
 
-				outWavFile.Flush();
+				outWriter.Flush();
 
 				// Now make a stream that maybe overrite the file
-				inStreamDsp.Close();
+				inStreamFile.Close();
 				inStream.Close();
 				stream.Close();
 
 				var outStream = new FileStream(tfile, FileMode.Create);
-				outStreamWav.Position = 0;
-				outStreamWav.CopyTo(outStream);
+				outStreamMemory.Position = 0;
+				outStreamMemory.CopyTo(outStream);
 				outStream.Flush();
 				outStream.Close();
 			} catch (Exception ex) {

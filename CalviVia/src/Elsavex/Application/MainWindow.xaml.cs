@@ -194,10 +194,10 @@ namespace Elsavex.Application
             bEngineRunning.Mode = BindingMode.OneWay;
 			PowerButton.SetBinding(ToggleButton.IsCheckedProperty, bEngineRunning);
 
-            var bTtitle = new Binding("Title");
-            bTtitle.Source = this.applicationViewModel;
-            bTtitle.Mode = BindingMode.OneWay; //?? must use variable other wise causes exception
-			this.SetBinding(Window.TitleProperty, bTtitle);
+            var bTitle = new Binding("Title");
+            bTitle.Source = this.applicationViewModel;
+            bTitle.Mode = BindingMode.OneWay; //?? must use variable other wise causes exception
+			this.SetBinding(Window.TitleProperty, bTitle);
 
 			LoadInsertMenu();
 
@@ -601,12 +601,12 @@ namespace Elsavex.Application
 		{
 			// get rid of build numbers...
 			var s = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-			string build;
+			string versionNumber;
             string fullver = s.Substring(0, s.IndexOf(".", 5));
-			build = fullver.Substring(0, s.IndexOf(".", 3));
-			string www = fullver.Substring(s.IndexOf(".", 2) + 1);
+			versionNumber = fullver.Substring(0, s.IndexOf(".", 3));
+			string buildNumber = fullver.Substring(s.IndexOf(".", 2) + 1);
 
-			dlgHelpAbout dlg = new dlgHelpAbout(build + " Build: " + www , build,applicationViewModel.isStoreApp());
+			dlgHelpAbout dlg = new dlgHelpAbout(versionNumber + " Build: " + buildNumber , versionNumber,applicationViewModel.isStoreApp());
 			dlg.Owner = this;
 			dlg.UserName.Text = this.applicationViewModel.RegisteredUser();
 			dlg.ModuleCount.Text = "Modules Available: " + this.applicationViewModel.ModuleCount().ToString();

@@ -102,31 +102,31 @@ namespace Elsavex.Controls
                     }
 
                     // Set to default width/height if plugin has no hints & hasn't been resized.
-                    var lastPlug = DataContext as CugViewModel;
+                    var model = DataContext as CugViewModel;
 
                     // Applies the default only while the model has no size at all (both values 0).
                     // It only sets the dimensions that are bound for resizing.
-                    if (lastPlug != null && lastPlug.Width == 0 && lastPlug.Height == 0 && (canResizeH || canResizeV))
+                    if (model != null && model.Width == 0 && model.Height == 0 && (canResizeH || canResizeV))
                     {
                         var src = PresentationSource.FromVisual(this);
                         // These are the device-pixel scale factors, for example 1.5 at 144 DPI.
                         // They let the plugin report its default size for the current display.
-                        var dDx = src.CompositionTarget.TransformToDevice.M11;
-                        var dDy = src.CompositionTarget.TransformToDevice.M22;
+                        var scaleX = src.CompositionTarget.TransformToDevice.M11;
+                        var scaleY = src.CompositionTarget.TransformToDevice.M22;
 
-                        Size lastPlugSize = g.GetDefaultSize(dDx, dDy);
+                        Size pluginSize = g.GetDefaultSize(scaleX, scaleY);
 
                         // Height of all plugs.
                         double y = (Children.Count - 1) * 12;
                         // Default size is one 12-pixel row per child except the last, plus the
                         // plugin's default height. The width gets 12 added. For example, two plugs
                         // and a plugin of 80×40 give 92×64.
-                        Size size = new Size(lastPlugSize.Width + 12.0, y + lastPlugSize.Height);
+                        Size size = new Size(pluginSize.Width + 12.0, y + pluginSize.Height);
 
                         if (canResizeH)
-                            lastPlug.Width = size.Width;
+                            model.Width = size.Width;
                         if (canResizeV)
-                            lastPlug.Height = size.Height;
+                            model.Height = size.Height;
                     }
                 }
             }
@@ -818,10 +818,10 @@ namespace Elsavex.Controls
             if (reverseContainers.Count > 0)
             {
                 // Top Left of First GUI Plugin.
-                var gf = this.Children[0];
+                var firstChild = this.Children[0];
                 // Closes the figure back to its start point, which was moved to x 12.5 when the
                 // top child is an output plug.
-                if (gf is Plug && (gf as Plug).isInput == false)
+                if (firstChild is Plug && (firstChild as Plug).isInput == false)
                 {
                     figure.Segments.Add(new LineSegment(new Point(6.5 + 6, yOffset), true));
                 }
@@ -859,9 +859,9 @@ namespace Elsavex.Controls
                 double lastStop = 0; // can only go forward in stop & 0-1.
                 gradBrush.StartPoint = new Point(0, 0);
                 gradBrush.EndPoint = new Point(0, 1);
-                Color temp = Colors.White;
+                Color stopColor = Colors.White;
 
-                Color last = temp;
+                Color last = stopColor;
                 foreach (var obj in kids)
                 {
                     var element = obj as FrameworkElement;
@@ -869,25 +869,25 @@ namespace Elsavex.Controls
                     if (element is Plug)
                     {
                         if (((PlugViewModel)element.DataContext).isUiPlug())
-                            temp = uiPlugColor;
+                            stopColor = uiPlugColor;
                         else
-                            temp = plugColor;
+                            stopColor = plugColor;
 
                         if (gradBrush.GradientStops.Count == 0)
                         { // Starter
-                            gradBrush.GradientStops.Add(new GradientStop(temp, 0));
-                            last = temp;                            
+                            gradBrush.GradientStops.Add(new GradientStop(stopColor, 0));
+                            last = stopColor;                            
                         }
 
                         // Converts the plug's top into a 0–1 offset of the module height. For
                         // example, a plug at y 23.5 in a 60-high module gives 0.39. The stops at
                         // 0.38 and 0.40 make a near-hard colour change there.
                         lastStop = (accumH)/RenderSize.Height;
-                        if (last != temp)
+                        if (last != stopColor)
                         {
                             gradBrush.GradientStops.Add(new GradientStop(last, lastStop - 0.01));
-                            gradBrush.GradientStops.Add(new GradientStop(temp, lastStop + 0.01));
-                            last = temp;
+                            gradBrush.GradientStops.Add(new GradientStop(stopColor, lastStop + 0.01));
+                            last = stopColor;
                         }
                     }
                 }
@@ -903,15 +903,15 @@ namespace Elsavex.Controls
             }
 
             Brush fadeOverlay = null;
-            Pen downIfHighlighted;
+            Pen outlinePen;
             if (Selected)
             {
-                downIfHighlighted = (Pen)FindResource("moduleOutlinePenHighlighed");
+                outlinePen = (Pen)FindResource("moduleOutlinePenHighlighed");
                 fadeOverlay = (Brush)FindResource("ModuleSelectedBrush");
             }
             else
             {
-                downIfHighlighted = (Pen)FindResource("moduleOutlinePen");
+                outlinePen = (Pen)FindResource("moduleOutlinePen");
                 // The fade overlay is used only when the module is not selected and has both kinds
                 // of plug.
                 if (fadeable && uiModConn)
@@ -920,7 +920,7 @@ namespace Elsavex.Controls
                 }
             }
 
-            drawingContext.DrawGeometry(fillBrush, downIfHighlighted, geometry);
+            drawingContext.DrawGeometry(fillBrush, outlinePen, geometry);
 
             if (fadeOverlay != null)
             {

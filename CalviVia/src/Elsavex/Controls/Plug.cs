@@ -182,7 +182,7 @@ namespace Elsavex.Controls
             // Emphasized sets the dot radius: 4 when a connection is accepted, 2 when refused, 3
             // otherwise.
             var circleRad = 3.0 + (double)GetValue(EmphasizeProperty);
-            var Yx = this.RenderSize.Height * 0.5 - 0.5;
+            var y = this.RenderSize.Height * 0.5 - 0.5;
             Brush textColor;
             if (pvm.isUiPlug())
             {
@@ -193,7 +193,7 @@ namespace Elsavex.Controls
                 textColor = Brushes.Black;
             }
             // plugColors is indexed by datatype, so every datatype value needs an entry there.
-            drawingContext.DrawEllipse(LineBrushConverter.plugColors[datatype_], (Pen)FindResource("moduleOutlinePen"), new Point(x, Yx), circleRad, circleRad);
+            drawingContext.DrawEllipse(LineBrushConverter.plugColors[datatype_], (Pen)FindResource("moduleOutlinePen"), new Point(x, y), circleRad, circleRad);
             var txt = new FormattedText(Text, System.Globalization.CultureInfo.CurrentCulture, this.FlowDirection, PlugTypeface, fontSize, textColor);
             Point p;
             if (isInput)
