@@ -214,7 +214,7 @@ namespace CalviVia
             DragHandle = e.Source as Ellipse;
             DragHandle.CaptureMouse();
             // Record the current Mouse location.
-            origCursorLocation = e.GetPosition((IInputElement)(this.Parent as AdornerLayer));
+            origCursorLocation = e.GetPosition(this.Parent as AdornerLayer);
             e.Handled = true;
         }
 
@@ -263,7 +263,7 @@ namespace CalviVia
 
                             dragNodeIndex = i;
 
-                            origCursorLocation = e.GetPosition((IInputElement)(this.Parent as AdornerLayer));
+                            origCursorLocation = e.GetPosition(this.Parent as AdornerLayer);
                             DragHandle.CaptureMouse();       
      
                             c.Redraw();

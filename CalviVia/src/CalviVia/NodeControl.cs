@@ -279,8 +279,6 @@ namespace CalviVia {
             // near the hole and 0.0 elsewhere, which the converter turns into the green highlight.
             if (Elsavex.Controls.DragCanvas.ElementBeingDragged != this)
             {
-                var cvm = (CugViewModel)DataContext;
-
                 if (MouseNearHole(e.GetPosition(this)))
                         Emphasized = 1.0;
                 else

@@ -43,7 +43,7 @@ namespace Elsavex.Application
 
 		#region DependencyProperty declarations 
 		#region CanUndo DependencyProperty
-		public static DependencyProperty CanUndoProperty = DependencyProperty.Register("CanUndo", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata((Boolean)false));
+		public static DependencyProperty CanUndoProperty = DependencyProperty.Register("CanUndo", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata(false));
 		public Boolean CanUndo
 		{
 			get { return (Boolean)GetValue(CanUndoProperty); }
@@ -51,7 +51,7 @@ namespace Elsavex.Application
 		}
 		#endregion
 		#region CanRedo DependencyProperty
-		public static DependencyProperty CanRedoProperty = DependencyProperty.Register("CanRedo", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata((Boolean)false));
+		public static DependencyProperty CanRedoProperty = DependencyProperty.Register("CanRedo", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata(false));
 		public Boolean CanRedo
 		{
 			get { return (Boolean)GetValue(CanRedoProperty); }
@@ -59,7 +59,7 @@ namespace Elsavex.Application
 		}
 		#endregion
 		#region UndoMenuText DependencyProperty
-		public static DependencyProperty UndoMenuTextProperty = DependencyProperty.Register("UndoMenuText", typeof(String), typeof(MainWindow), new FrameworkPropertyMetadata((String)"Undo"));
+		public static DependencyProperty UndoMenuTextProperty = DependencyProperty.Register("UndoMenuText", typeof(String), typeof(MainWindow), new FrameworkPropertyMetadata("Undo"));
 		public String UndoMenuText
 		{
 			get { return (String)GetValue(UndoMenuTextProperty); }
@@ -67,7 +67,7 @@ namespace Elsavex.Application
 		}
 		#endregion
 		#region RedoMenuText DependencyProperty
-		public static DependencyProperty RedoMenuTextProperty = DependencyProperty.Register("RedoMenuText", typeof(String), typeof(MainWindow), new FrameworkPropertyMetadata((String)"Redo"));
+		public static DependencyProperty RedoMenuTextProperty = DependencyProperty.Register("RedoMenuText", typeof(String), typeof(MainWindow), new FrameworkPropertyMetadata("Redo"));
 		public String RedoMenuText
 		{
 			get { return (String)GetValue(RedoMenuTextProperty); }
@@ -75,7 +75,7 @@ namespace Elsavex.Application
 		}
 		#endregion
 
-		public static DependencyProperty SnapEnabledProperty = DependencyProperty.Register("SnapEnabled", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata((Boolean)true));
+		public static DependencyProperty SnapEnabledProperty = DependencyProperty.Register("SnapEnabled", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata(true));
 		public Boolean SnapEnabled
 		{
 			get { return (Boolean)GetValue(SnapEnabledProperty); }
@@ -101,8 +101,7 @@ namespace Elsavex.Application
 		public MainWindow()
 		{
 			InitializeComponent();
-			this.Settings = new ApplicationSettings();
-			this.Settings = (ApplicationSettings)ApplicationSettings.Load();
+			this.Settings = ApplicationSettings.Load();
 			this.UpadateRecentFilesMenu();
 
 			this.Top = this.Settings.WindowTop;
@@ -182,8 +181,6 @@ namespace Elsavex.Application
 			applicationViewModel.DoReplaceModuleEvent += this.ReplaceModuleDialog;
 			applicationViewModel.DoUpdatePresetBrowserEvent += this.UpdatePresetBrowser;
 			applicationViewModel.PropertyChanged += this.ApplicationViewModel_PropertyChanged;
-
-			var dummyMenu = (MenuItem)mainMenu.Items[2];
 
 			// Set here and not in the constructor, because the setter forwards to
 			// applicationViewModel, which is only created on load.
@@ -910,8 +907,7 @@ namespace Elsavex.Application
 			// Packs the colour with red in the low byte and blue in the high byte. For example,
 			// r=0x10, g=0x20, b=0x30 gives 0x302010. Each channel is the average of the two
 			// resources, so it stays within 0..255 and never carries into the next byte.
-			int result = (r+(g<<8)+(b<<16));
-			return result;
+			return r+(g<<8)+(b<<16);
 		}
 
 		public void UpdateUndoMenus(bool p_CanUndo, bool p_CanRedo, String undo_description, String redo_description)

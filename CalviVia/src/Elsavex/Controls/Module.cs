@@ -244,7 +244,7 @@ namespace Elsavex.Controls
         {
             floatingHeader_ = new TextBlock() ;
             floatingHeader_.DataContext = this.DataContext;
-            (floatingHeader_ as TextBlock).IsHitTestVisible = false;
+            floatingHeader_.IsHitTestVisible = false;
             (Parent as Canvas).Children.Insert(0, floatingHeader_);
             // A z-index of 1 keeps the header above modules at the default 0, even though it is
             // inserted first in the canvas children.

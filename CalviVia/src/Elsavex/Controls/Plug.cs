@@ -174,7 +174,7 @@ namespace Elsavex.Controls
 
             PlugViewModel pvm = (PlugViewModel)DataContext;
 
-            int datatype_ = System.Convert.ToInt32(pvm.Datatype());
+            int datatype_ = pvm.Datatype();
             // Spare plugs always use the DR_ENUM_U colour, whatever their own datatype.
             if (pvm.isSpare())
                 datatype_ = (int)E_DATATYPE.DR_ENUM_U;
