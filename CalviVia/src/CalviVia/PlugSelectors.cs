@@ -19,21 +19,21 @@ namespace CalviVia
                 return element.FindResource("templateDefaultReadOnly") as DataTemplate;
             }
 
-            // Datatypes other than 0, 1 and 4 fall through to the plain default template.
-            if (vm.Datatype() == 0)
+            // Datatypes other than enum, text and bool fall through to the plain default template.
+            if (vm.Datatype() == (int)E_DATATYPE.DR_ENUM)
             {
                 return element.FindResource("templateDefaultEnum") as DataTemplate;
             }
-            else if (vm.Datatype() == 1)
+            else if (vm.Datatype() == (int)E_DATATYPE.DR_TEXT)
             {
-                // Among datatype 1 plugs, only those flagged as filenames get the filename
+                // Among text plugs, only those flagged as filenames get the filename
                 // template.
                 if (vm.isFilename)
                     return element.FindResource("templateDefaultFilename") as DataTemplate;
                 else
                     return element.FindResource("templateDefault") as DataTemplate;
             }
-            else if (vm.Datatype() == 4)
+            else if (vm.Datatype() == (int)E_DATATYPE.DR_BOOL)
             {
                 return element.FindResource("templateDefaultBool") as DataTemplate;
             }
@@ -91,22 +91,22 @@ namespace CalviVia
             ParameterViewModel vm = item as ParameterViewModel;
             FrameworkElement element = container as FrameworkElement;
 
-            // Datatype 8 splits further: enum-typed parameters get the enum template, the rest the
+            // Int splits further: enum-typed parameters get the enum template, the rest the
             // integer template.
-            if (vm.Datatype() == 8)
+            if (vm.Datatype() == (int)E_DATATYPE.DR_INT)
             {
                 if (vm.isEnumType()) return element.FindResource("templateParameterEnum") as DataTemplate;
                 return element.FindResource("templateParameterInt") as DataTemplate;
             }
-            else if (vm.Datatype() == 4)
+            else if (vm.Datatype() == (int)E_DATATYPE.DR_BOOL)
             {
                 return element.FindResource("templateParameterBool") as DataTemplate;
             }
-            else if (vm.Datatype() == 1)
+            else if (vm.Datatype() == (int)E_DATATYPE.DR_TEXT)
             {
                 return element.FindResource("templateParameterString") as DataTemplate;
             }
-            else if (vm.Datatype() == 10)
+            else if (vm.Datatype() == (int)E_DATATYPE.DR_BLOB)
             {
                 return element.FindResource("templateParameterBlob") as DataTemplate;
             }

@@ -117,7 +117,7 @@ namespace Elsavex.Controls
                         Size pluginSize = g.GetDefaultSize(scaleX, scaleY);
 
                         // Height of all plugs.
-                        double y = (Children.Count - 1) * 12;
+                        double y = (Children.Count - 1) * Plug.plugHeight;
                         // Default size is one 12-pixel row per child except the last, plus the
                         // plugin's default height. The width gets 12 added. For example, two plugs
                         // and a plugin of 80×40 give 92×64.
@@ -393,7 +393,7 @@ namespace Elsavex.Controls
             { // No plugs or controls.
                 // An empty module still gets one 12-pixel row, so it has an outline and something
                 // to connect to.
-                measuredSize.Height = 12; // so we can connect to it.
+                measuredSize.Height = Plug.plugHeight; // so we can connect to it.
                 MinHeight = MaxHeight = measuredSize.Height;
             }
 
@@ -484,7 +484,7 @@ namespace Elsavex.Controls
 
             // Each connection point sits 6 px into its 12-pixel row, at its vertical centre. It is
             // also inset 6 px from the left edge for inputs and from the right edge for outputs.
-            double y = Canvas.GetTop(this) + (12 - 6);
+            double y = Canvas.GetTop(this) + (Plug.plugHeight - 6);
             double x = Canvas.GetLeft(this);
             double farEdgeX = x + ActualWidth - 6;
             x += 6;
@@ -516,7 +516,7 @@ namespace Elsavex.Controls
 
                 // The row advances for every child, controls included. This assumes each child
                 // above a plug is exactly 12 high, which the layout does not enforce.
-                y += 12;
+                y += Plug.plugHeight;
             }
         }
 
@@ -720,7 +720,7 @@ namespace Elsavex.Controls
             // end.
             if (reverseContainers.Count == 0)
             { // No plugs or controls.
-                h = 12;
+                h = Plug.plugHeight;
                 double x = 6.5 + 6;
                 figure.StartPoint = new Point(x, yOffset);
                 BezierSegment bez = new BezierSegment(new Point(x - 7.998, yOffset),
