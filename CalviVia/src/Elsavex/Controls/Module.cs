@@ -79,11 +79,11 @@ namespace Elsavex.Controls
             if ((VisualTreeHelper.GetParent(this) != null) && (Children.Count > 0))
             {
                 // The last child is treated as the legacy plugin, if it is one.
-                var g = Children[Children.Count - 1] as ILegacyGuiModule;
-                if (g != null)
+                var plugin = Children[Children.Count - 1] as ILegacyGuiModule;
+                if (plugin != null)
                 {
                     bool canResizeH = false, canResizeV = false;
-                    g.CalcResizeability(ref canResizeH, ref canResizeV);
+                    plugin.CalcResizeability(ref canResizeH, ref canResizeV);
 
                     if (canResizeH)
                     {
@@ -114,7 +114,7 @@ namespace Elsavex.Controls
                         var scaleX = src.CompositionTarget.TransformToDevice.M11;
                         var scaleY = src.CompositionTarget.TransformToDevice.M22;
 
-                        Size pluginSize = g.GetDefaultSize(scaleX, scaleY);
+                        Size pluginSize = plugin.GetDefaultSize(scaleX, scaleY);
 
                         // Height of all plugs.
                         double y = (Children.Count - 1) * Plug.plugHeight;
