@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The export job (File > Export): where WavesFileHelper finds a project's files and how it
+    /// Export (File > Export Waves...): where WavesFileHelper finds a project's files and how it
     /// splices the generated sections into them.
     /// </summary>
     public class WavesFileHelperTests : IDisposable
